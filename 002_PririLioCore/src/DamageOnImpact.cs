@@ -88,8 +88,8 @@ public class DamageOnImpact : SilverBase
 				Destroy(gameObject);
 				return;
 			}
-			pooler.GetComponent<ObjectPool>().returnObject(gameObject);
 		}
+		pooler.GetComponent<ObjectPool>().returnObject(gameObject);
 	}
 }
 }
