@@ -1,0 +1,220 @@
+using System;
+using System.IO;
+using PririLio.Core;
+using PririLio.Extensions.CoverSystem;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The two brains joining the modules, and the cover extension on top of them.</summary>
+public class BrainTests : SceneTest
+{
+    [Fact]
+    public void Combat_brain_brings_every_module_it_needs_and_runs()
+    {
+        GameObject ai = Make("AI", Vector3.zero);
+        ai.AddComponent<Brain_StandardCombatAI>();
+        ai.AddComponent<CapsuleCollider>();
+        ai.AddComponent<Rigidbody>();
+
+        Assert.NotNull(ai.GetComponent<AssignWeight>());
+        Assert.NotNull(ai.GetComponent<NavMeshAgent>());
+        Assert.NotNull(ai.GetComponent<MovementMotor>());
+        Assert.NotNull(ai.GetComponent<DeathEffectsBasic>());
+        Assert.NotNull(ai.GetComponent<Awareness>());
+        Assert.NotNull(ai.GetComponent<AttackBase>());
+        Assert.NotNull(ai.GetComponent<PatrolAndWander>());
+        Assert.NotNull(ai.GetComponent<Health>());
+        Assert.NotNull(ai.GetComponent<RangedAttackBasic>());
+        Assert.NotNull(ai.GetComponent<AISignalReceiver>());
+        Assert.NotNull(ai.GetComponent<Identity>());
+        Assert.NotNull(ai.GetComponent<AudioSource>());
+        Assert.NotNull(ai.GetComponent<MeleeAttackBasic>());
+        Assert.NotNull(ai.GetComponent<BrainBase>());
+        Run(5);
+    }
+
+    [Fact]
+    public void Combat_brain_chases_a_seen_enemy_into_shoot_range_then_stands_and_shoots()
+    {
+        GameObject ai = Soldier("Enemy", Vector3.zero);
+        Health enemy = Body("Enemy", new Vector3(0, 0, 35));
+        Run(1);
+        Assert.True(ai.GetComponent<Brain_StandardCombatAI>().isChasing);
+
+        Run(3.5f);
+        Assert.True(ai.GetComponent<AttackBase>().isRangedAttack);
+        Assert.InRange(ai.transform.position.z, 4.5f, 6);
+        Run(3);
+        Assert.InRange(ai.transform.position.z, 4.5f, 6);
+        Assert.True(enemy.health < 100);
+    }
+
+    [Fact]
+    public void Combat_brain_melees_an_enemy_in_melee_range()
+    {
+        GameObject ai = Soldier("Enemy", Vector3.zero);
+        Health enemy = Body("Enemy", new Vector3(0, 0, 2));
+        Run(4);
+
+        Assert.True(ai.GetComponent<AttackBase>().isMeleeAttack);
+        Assert.False(ai.GetComponent<AttackBase>().isRangedAttack);
+        Assert.True(enemy.health <= 85 && enemy.health % 15 == 10, "health " + enemy.health);
+    }
+
+    [Fact]
+    public void Combat_brain_answers_a_help_call_by_moving_to_the_sent_destination()
+    {
+        GameObject ai = Soldier("Enemy", Vector3.zero);
+        Run(Step);
+
+        ai.GetComponent<AISignalReceiver>().setDestination(new Vector3(4, 0, 4));
+        ai.GetComponent<AISignalReceiver>().addMessage("help");
+        Run(4);
+        Near(new Vector3(4, 0, 4), ai.transform.position);
+    }
+
+    [Fact]
+    public void Combat_brain_that_was_hit_by_an_unseen_enemy_crouches_and_moves_off()
+    {
+        GameObject ai = Soldier("Enemy", Vector3.zero);
+        Run(Step);
+
+        ai.GetComponent<Health>().takeDamage(10);
+        Run(1.5f);
+        Assert.Equal(1, ai.GetComponent<CapsuleCollider>().height);
+        Vector3 goal = ai.GetComponent<MovementMotor>().targetDestination;
+        Assert.True(goal != Vector3.zero && Math.Abs(goal.x) <= 5 && Math.Abs(goal.z) <= 5, goal.ToString());
+    }
+
+    [Fact]
+    public void Combat_brain_stops_attacking_once_dead()
+    {
+        GameObject ai = Soldier("Enemy", Vector3.zero);
+        ai.GetComponent<DeathEffectsBasic>().chanceOfRevive = 0;
+        Body("Enemy", new Vector3(0, 0, 10));
+        Run(1);
+        Assert.True(ai.GetComponent<AttackBase>().isRangedAttack);
+
+        ai.GetComponent<Health>().takeDamage(500);
+        Run(Step);
+        Assert.False(ai.GetComponent<AttackBase>().isRangedAttack);
+        Run(0.5f);
+        Assert.False(ai.GetComponent<AttackBase>().isRangedAttack || ai.GetComponent<RangedAttackBasic>().isShooting);
+    }
+
+    static GameObject Turret()
+    {
+        GameObject turret = Make("Turret", Vector3.zero, "Player");
+        turret.AddComponent<Brain_SimpleTurretAI>();
+        turret.GetComponent<Awareness>().targetTags = new[] { "Enemy" };
+        Body("Enemy", new Vector3(0, 0, 10));
+        return turret;
+    }
+
+    [Fact]
+    public void Turret_without_its_turret_object_says_so_and_stays_idle()
+    {
+        GameObject turret = Turret();
+        StringWriter log = new StringWriter();
+        TextWriter console = Console.Out;
+        Console.SetOut(log);
+        try
+        {
+            Run(2);
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+
+        Assert.Contains("Turret: Your Turret AI is missing the Turret Object reference!", log.ToString());
+        Assert.False(turret.GetComponent<AttackBase>().isRangedAttack);
+    }
+
+    [Fact]
+    public void Turret_stops_firing_for_good_once_dead()
+    {
+        GameObject turret = Turret();
+        turret.GetComponent<Brain_SimpleTurretAI>().turretObject = turret.transform;
+        Run(1);
+        Assert.True(turret.GetComponent<AttackBase>().isRangedAttack);
+
+        turret.GetComponent<Health>().takeDamage(500);
+        Run(0.2f);
+        turret.GetComponent<Health>().revive();
+        Run(1);
+        Assert.False(turret.GetComponent<AttackBase>().isRangedAttack);
+    }
+
+    static sAI_CoverBehavior Hider(sAI_CoverBehavior.CoverLocations where, sAI_CoverBehavior.CoverBehavior when)
+    {
+        GameObject ai = Make("Hider", Vector3.zero, "Player");
+        ai.AddComponent<CapsuleCollider>();
+        ai.AddComponent<BrainBase>();
+        sAI_CoverBehavior cover = ai.AddComponent<sAI_CoverBehavior>();
+        cover.coverLocation = where;
+        cover.coverBehavior = when;
+        return cover;
+    }
+
+    static GameObject Marker(Vector3 position)
+    {
+        GameObject marker = Make("Marker", position, "HidingPlace");
+        marker.AddComponent<sAI_HidingMarker>();
+        return marker;
+    }
+
+    [Fact]
+    public void Cover_goes_to_the_nearest_hiding_place_within_proximity()
+    {
+        Marker(new Vector3(6, 0, 0));
+        Marker(new Vector3(-9, 0, 0));
+        sAI_CoverBehavior cover = Hider(sAI_CoverBehavior.CoverLocations.StaticOnly, sAI_CoverBehavior.CoverBehavior.Always);
+        cover.proximity = 5;
+        Run(2.1f);
+        Assert.Equal(Vector3.zero, cover.GetComponent<MovementMotor>().targetDestination);
+
+        cover.proximity = 50;
+        Run(1.2f);
+        Assert.Equal(new Vector3(6, 0, 0), cover.GetComponent<MovementMotor>().targetDestination);
+        Run(3.5f);
+        Near(new Vector3(6, 0, 0), cover.transform.position);
+    }
+
+    [Fact]
+    public void Cover_finds_dynamic_cover_at_the_nearest_wall_but_not_at_another_AI()
+    {
+        GameObject wall = Make("Wall", new Vector3(6, 0, 0));
+        wall.AddComponent<BoxCollider>().size = new Vector3(1, 3, 10);
+        Soldier("Enemy", new Vector3(0, 0, 3));
+        sAI_CoverBehavior cover = Hider(sAI_CoverBehavior.CoverLocations.DynamicOnly, sAI_CoverBehavior.CoverBehavior.Always);
+        Run(2.1f);
+
+        Near(new Vector3(5.5f, 0.6f, 0), cover.GetComponent<MovementMotor>().targetDestination);
+    }
+
+    [Fact]
+    public void Cover_in_damage_mode_waits_for_damage_that_is_still_coming_when_the_search_runs()
+    {
+        Marker(new Vector3(6, 0, 0));
+        sAI_CoverBehavior cover = Hider(sAI_CoverBehavior.CoverLocations.StaticOnly, sAI_CoverBehavior.CoverBehavior.OnlyWhenTakingDamage);
+        MovementMotor motor = cover.GetComponent<MovementMotor>();
+        Run(1);
+        cover.GetComponent<Health>().takeDamage(5);
+        Run(6.3f);
+        Assert.Equal(Vector3.zero, motor.targetDestination);
+
+        cover.GetComponent<Health>().takeDamage(5);
+        Run(0.5f);
+        Assert.Equal(new Vector3(6, 0, 0), motor.targetDestination);
+    }
+
+    [Fact]
+    public void Hiding_marker_draws_its_cube_in_the_scene_view()
+    {
+        Marker(new Vector3(1, 2, 3));
+        Engine.DrawGizmos();
+
+        Assert.Equal((new Vector3(1, 2, 3), new Vector3(1.5f, 1.5f, 1.5f)), Assert.Single(Gizmos.cubes));
+    }
+}
