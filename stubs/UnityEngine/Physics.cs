@@ -13,16 +13,13 @@ namespace UnityEngine
         internal virtual Vector3 centre { get { return transform.position; } }
         internal virtual bool hasShape { get { return true; } }
 
-        internal bool Contains(Vector3 point)
-        {
-            Vector3 d = point - centre, h = halfSize;
-            return Math.Abs(d.x) < h.x && Math.Abs(d.y) < h.y && Math.Abs(d.z) < h.z;
-        }
+        internal bool Contains(Vector3 point) { return Within(point - centre, halfSize); }
 
-        internal bool Overlaps(Collider other)
+        internal bool Overlaps(Collider other) { return Within(centre - other.centre, halfSize + other.halfSize); }
+
+        static bool Within(Vector3 offset, Vector3 halfSize)
         {
-            Vector3 d = centre - other.centre, h = halfSize + other.halfSize;
-            return Math.Abs(d.x) < h.x && Math.Abs(d.y) < h.y && Math.Abs(d.z) < h.z;
+            return Math.Abs(offset.x) < halfSize.x && Math.Abs(offset.y) < halfSize.y && Math.Abs(offset.z) < halfSize.z;
         }
     }
 
