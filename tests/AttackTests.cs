@@ -78,6 +78,22 @@ public class AttackTests : SceneTest
     }
 
     [Fact]
+    public void Pooled_shot_still_hits_after_its_self_destruct_fell_due_while_it_sat_in_the_pool()
+    {
+        GameObject prefab = Bullet();
+        Pool(1, prefab);
+        Health enemy = Body("Enemy", new Vector3(0, 0, 10), armor: 5);
+        RangedAttackBasic gun = Make("Gunner", Vector3.zero, "Player").AddComponent<RangedAttackBasic>();
+        gun.projectile = prefab;
+        gun.timeBetweenShots = 2;
+        Run(Step);
+
+        gun.GetComponent<AttackBase>().executeRangedAttack();
+        Run(8.8f);
+        Assert.Equal(100 - 4 * (15 - 5), enemy.health);
+    }
+
+    [Fact]
     public void Ranged_without_a_pool_instantiates_each_shot_from_rest_and_stops_when_the_flag_clears()
     {
         RangedAttackBasic gun = Make("Gunner", Vector3.zero, "Player").AddComponent<RangedAttackBasic>();

@@ -80,10 +80,16 @@ public class BrainTests : SceneTest
         Run(Step);
 
         ai.GetComponent<Health>().takeDamage(10);
-        Run(1.5f);
+        bool movedOff = false;
+        for (int frame = 0; frame < 75; frame++)
+        {
+            Run(Step);
+            Vector3 offset = ai.GetComponent<MovementMotor>().targetDestination - ai.transform.position;
+            Assert.True(Math.Abs(offset.x) <= 5 && Math.Abs(offset.z) <= 5, offset.ToString());
+            movedOff |= offset != Vector3.zero;
+        }
+        Assert.True(movedOff);
         Assert.Equal(1, ai.GetComponent<CapsuleCollider>().height);
-        Vector3 goal = ai.GetComponent<MovementMotor>().targetDestination;
-        Assert.True(goal != Vector3.zero && Math.Abs(goal.x) <= 5 && Math.Abs(goal.z) <= 5, goal.ToString());
     }
 
     [Fact]
@@ -191,6 +197,8 @@ public class BrainTests : SceneTest
         Run(2.1f);
 
         Near(new Vector3(5.5f, 0.6f, 0), cover.GetComponent<MovementMotor>().targetDestination);
+        Run(6);
+        Assert.Equal(0, cover.transform.position.y);
     }
 
     [Fact]

@@ -10,7 +10,10 @@ namespace UnityEngine
 
     public struct NavMeshHit { }
 
-    /// <summary>Each frame an enabled agent with a path that is not stopped walks straight to its destination.</summary>
+    /// <summary>
+    /// Each frame an enabled agent with a path that is not stopped walks straight to its destination
+    /// across the plane: it keeps its own height, as an agent stays on the navmesh.
+    /// </summary>
     public class NavMeshAgent : Behaviour
     {
         public float speed = 3.5f;
@@ -22,7 +25,9 @@ namespace UnityEngine
 
         public bool isOnNavMesh { get { return enabled; } }
 
-        public float remainingDistance { get { return hasPath ? Vector3.Distance(transform.position, destination) : 0; } }
+        public float remainingDistance { get { return hasPath ? Vector3.Distance(transform.position, onPlane) : 0; } }
+
+        Vector3 onPlane { get { return new Vector3(destination.x, transform.position.y, destination.z); } }
 
         public bool SetDestination(Vector3 target)
         {
@@ -52,11 +57,11 @@ namespace UnityEngine
 
         internal void Step(float step)
         {
-            Vector3 toGo = destination - transform.position;
+            Vector3 toGo = onPlane - transform.position;
             if (!hasPath || stopped) velocity = Vector3.zero;
             else if (speed * step >= toGo.magnitude)
             {
-                transform.position = destination;
+                transform.position = onPlane;
                 hasPath = false;
                 velocity = Vector3.zero;
             }

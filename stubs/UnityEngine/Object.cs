@@ -81,10 +81,16 @@ namespace UnityEngine
                 if (GetComponent(required.type) == null) AddComponent(required.type);
             Component component = (Component)Activator.CreateInstance(type);
             component.gameObject = this;
-            // As Unity's serializer leaves a component in a scene: an unset public array is empty, not null.
+            // As Unity's serializer leaves a component in a scene: an unset public array is empty, not
+            // null, and an unset public field of a [System.Serializable] class holds a new instance.
             foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public))
-                if (field.FieldType.IsArray && field.GetValue(component) == null)
-                    field.SetValue(component, Array.CreateInstance(field.FieldType.GetElementType(), 0));
+            {
+                Type fieldType = field.FieldType;
+                if (field.GetValue(component) != null) continue;
+                if (fieldType.IsArray) field.SetValue(component, Array.CreateInstance(fieldType.GetElementType(), 0));
+                else if (fieldType.IsClass && fieldType != typeof(string) && fieldType.IsDefined(typeof(SerializableAttribute), false))
+                    field.SetValue(component, Activator.CreateInstance(fieldType));
+            }
             components.Add(component);
             return component;
         }
