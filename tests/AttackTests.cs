@@ -48,20 +48,26 @@ public class AttackTests : SceneTest
         Assert.Equal(100, nearEnemy.health);
     }
 
-    [Fact]
-    public void Turret_turns_to_an_enemy_in_range_and_its_pooled_shots_hit_and_go_back_to_their_slot()
+    static Brain_SimpleTurretAI Turret(GameObject prefab)
     {
-        GameObject prefab = Bullet();
-        ObjectPool pool = Pool(1, prefab);
-        Health enemy = Body("Enemy", new Vector3(7, 0, 7), armor: 5);
         GameObject turret = Make("Turret", Vector3.zero, "Player");
         Brain_SimpleTurretAI brain = turret.AddComponent<Brain_SimpleTurretAI>();
         brain.turretObject = Child(turret.transform, "Head", new Vector3(0, 0.3f, 0)).transform;
         turret.GetComponent<Awareness>().targetTags = new[] { "Enemy" };
         RangedAttackBasic gun = turret.AddComponent<RangedAttackBasic>();
         gun.projectile = prefab;
-        gun.timeBetweenShots = 1.5f;
         gun.firingPoint = Child(brain.turretObject, "Muzzle", Vector3.forward).transform;
+        return brain;
+    }
+
+    [Fact]
+    public void Turret_turns_to_an_enemy_in_range_and_its_pooled_shots_hit_and_go_back_to_their_slot()
+    {
+        GameObject prefab = Bullet();
+        ObjectPool pool = Pool(1, prefab);
+        Health enemy = Body("Enemy", new Vector3(7, 0, 7), armor: 5);
+        Brain_SimpleTurretAI brain = Turret(prefab);
+        brain.GetComponent<RangedAttackBasic>().timeBetweenShots = 1.5f;
 
         Run(2);
         Assert.True(Vector3.Angle(brain.turretObject.forward, new Vector3(7, 0.8f, 7) - brain.turretObject.position) < 1);
@@ -75,6 +81,19 @@ public class AttackTests : SceneTest
         Assert.Equal(100 - 3 * (15 - 5), enemy.health);
         Assert.False(shot.activeSelf);
         Assert.Same(shot, pool.retrieveObject(prefab));
+    }
+
+    [Fact]
+    public void Turret_turns_to_the_next_enemy_once_its_target_is_gone()
+    {
+        Health first = Body("Enemy", new Vector3(8, 0, 8)), next = Body("Enemy", new Vector3(-12, 0, 0));
+        Brain_SimpleTurretAI brain = Turret(Bullet());
+        Run(1);
+
+        Object.Destroy(first.gameObject);
+        Run(5);
+        Assert.True(Vector3.Angle(brain.turretObject.forward, next.transform.position - brain.turretObject.position) < 5);
+        Assert.True(next.health < 100);
     }
 
     [Fact]
@@ -200,10 +219,12 @@ public class AttackTests : SceneTest
         return ai;
     }
 
-    [Fact]
-    public void Death_without_revive_shuts_the_body_down_drops_the_weapon_and_removes_the_corpse()
+    [Theory]
+    [InlineData(0)]
+    [InlineData(0.5f)]
+    public void Death_without_revive_runs_once_shuts_the_body_down_drops_the_weapon_and_removes_the_corpse(float chanceOfRevive)
     {
-        GameObject ai = Mortal(0);
+        GameObject ai = Mortal(chanceOfRevive);
         DeathEffectsBasic death = ai.GetComponent<DeathEffectsBasic>();
         death.dropWeaponOnDeath = true;
         death.weaponModel = Child(ai.transform, "Rifle", Vector3.forward);
@@ -218,7 +239,7 @@ public class AttackTests : SceneTest
         Assert.False(ai.GetComponent<CapsuleCollider>().enabled);
         Assert.Equal(RigidbodyConstraints.FreezePosition, ai.GetComponent<Rigidbody>().constraints);
         Assert.Null(death.weaponModel.transform.parent);
-        Assert.Contains(death.deathSound, AudioSource.playedAtPoint);
+        Assert.Same(death.deathSound, Assert.Single(AudioSource.playedAtPoint));
 
         Run(1);
         Assert.True(ai == null);

@@ -35,6 +35,20 @@ public class AwarenessHealthTests : SceneTest
         Assert.False(awareness.targetFound || awareness.canRangedAttack);
     }
 
+    [Fact]
+    public void Awareness_keeps_a_target_that_walks_past_shoot_range_in_sight_but_allows_no_attack()
+    {
+        Awareness awareness = Watcher("Enemy");
+        Health enemy = Body("Enemy", new Vector3(0, 0, 8));
+        Run(Step);
+        Assert.True(awareness.targetFound && awareness.canRangedAttack);
+
+        enemy.transform.position = new Vector3(0, 0, 35);
+        Run(Step);
+        Assert.Same(enemy.gameObject, awareness.currentTarget);
+        Assert.False(awareness.targetFound || awareness.canRangedAttack || awareness.canMeleeAttack);
+    }
+
     [Theory]
     [InlineData("NearestDistance", "A")]
     [InlineData("HighestPriorityWeight", "B")]

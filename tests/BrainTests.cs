@@ -50,6 +50,18 @@ public class BrainTests : SceneTest
     }
 
     [Fact]
+    public void Combat_brain_chasing_an_enemy_follows_it_when_it_moves()
+    {
+        GameObject ai = Soldier("Enemy", Vector3.zero);
+        Health enemy = Body("Enemy", new Vector3(0, 0, 35));
+        Run(1);
+
+        enemy.transform.position = new Vector3(-34, 0, 0);
+        Run(6);
+        Assert.True(Vector3.Distance(ai.transform.position, enemy.transform.position) <= 30, ai.transform.position.ToString());
+    }
+
+    [Fact]
     public void Combat_brain_melees_an_enemy_in_melee_range()
     {
         GameObject ai = Soldier("Enemy", Vector3.zero);
@@ -62,7 +74,7 @@ public class BrainTests : SceneTest
     }
 
     [Fact]
-    public void Combat_brain_answers_a_help_call_by_moving_to_the_sent_destination()
+    public void Combat_brain_answers_a_help_call_once_by_moving_to_the_sent_destination()
     {
         GameObject ai = Soldier("Enemy", Vector3.zero);
         Run(Step);
@@ -71,6 +83,10 @@ public class BrainTests : SceneTest
         ai.GetComponent<AISignalReceiver>().addMessage("help");
         Run(4);
         Near(new Vector3(4, 0, 4), ai.transform.position);
+
+        ai.GetComponent<MovementMotor>().moveTo(new Vector3(0, 0, -6));
+        Run(7);
+        Near(new Vector3(0, 0, -6), ai.transform.position);
     }
 
     [Fact]
@@ -106,6 +122,21 @@ public class BrainTests : SceneTest
         Assert.False(ai.GetComponent<AttackBase>().isRangedAttack);
         Run(0.5f);
         Assert.False(ai.GetComponent<AttackBase>().isRangedAttack || ai.GetComponent<RangedAttackBasic>().isShooting);
+    }
+
+    [Fact]
+    public void Combat_brain_fights_again_after_a_revive()
+    {
+        GameObject ai = Soldier("Enemy", Vector3.zero);
+        ai.GetComponent<DeathEffectsBasic>().chanceOfRevive = 100;
+        Health enemy = Body("Enemy", new Vector3(0, 0, 10), armor: 10);
+        Run(1);
+
+        ai.GetComponent<Health>().takeDamage(500);
+        Run(2.5f);
+        float afterRevive = enemy.health;
+        Run(3);
+        Assert.True(enemy.health < afterRevive, "health " + enemy.health);
     }
 
     static GameObject Turret()

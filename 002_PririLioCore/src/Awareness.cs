@@ -429,6 +429,10 @@ namespace PririLio.Core {
                             targetFound = true;
                             canMeleeAttack = false;
                             canRangedAttack = true;
+                        } else {
+                            targetFound = false;
+                            canMeleeAttack = false;
+                            canRangedAttack = false;
                         }
                     } else {
                         // Blocked view clears the target and both attack flags.

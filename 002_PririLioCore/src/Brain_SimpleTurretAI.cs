@@ -81,6 +81,11 @@ namespace PririLio.Core
                 Invoke("delayLookAndAttack", lookDelay);
             }
 
+            // While shooting, the head follows Awareness to a new target, as when the old one dies.
+            if(isShooting && awareness.currentTarget != null) {
+                target = awareness.currentTarget.transform;
+            }
+
             if(!awareness.targetFound) {
                 attack.stopRangedAttack();
                 isShooting = false;

@@ -77,6 +77,9 @@ namespace PririLio.Core {
                 CancelInvoke();
                 attack.stopRangedAttack();
                 attack.stopMeleeAttack();
+                isShooting = false;
+                isMelee = false;
+                isChasing = false;
                 return;
             }
 
@@ -91,6 +94,7 @@ namespace PririLio.Core {
                         if(isChasing == false) {
                             if(move.movementRestrictedToWander == false) { 
                                 move.moveTo(signalReceiver.readDestination());
+                                signalReceiver.clearMessage();
                                 backupCalled = true;
                                 Invoke("stopBrainSignalWatch", 5);
                             }
@@ -184,7 +188,7 @@ namespace PririLio.Core {
         }
 
         void updateTargetPos() {
-            if(awareness.targetFound && brain.brainOverride == false) {
+            if(awareness.currentTarget != null && brain.brainOverride == false) {
                 move.moveTo(awareness.currentTarget.transform.position);
             }
         }

@@ -74,9 +74,7 @@ public class DeathEffectsBasic : SilverBase
 			// A chance below 1 always dies, which covers the 0 an instant-kill hit sets.
 			if(chanceOfRevive < 1){
 				emilyInHell();
-			}
-
-			if(chanceOfRevive > 0){
+			} else if(chanceOfRevive > 0){
 				//allow to revive
 				float diceRoll = Random.Range(0, 100);
 				if(diceRoll <= chanceOfRevive){
