@@ -219,6 +219,27 @@ public class BrainTests : SceneTest
     }
 
     [Fact]
+    public void Cover_on_start_only_once_goes_to_the_hiding_place()
+    {
+        Marker(new Vector3(-4, 0, -3));
+        sAI_CoverBehavior cover = Hider(sAI_CoverBehavior.CoverLocations.StaticOnly, sAI_CoverBehavior.CoverBehavior.OnStartOnlyOnce);
+        Run(5);
+
+        Near(new Vector3(-4, 0, -3), cover.transform.position);
+    }
+
+    [Fact]
+    public void Cover_turns_round_on_arrival_at_a_near_cover_without_a_target()
+    {
+        Marker(new Vector3(20, 0, 21));
+        sAI_CoverBehavior cover = Hider(sAI_CoverBehavior.CoverLocations.StaticOnly, sAI_CoverBehavior.CoverBehavior.Always);
+        cover.transform.position = new Vector3(20, 0, 20);
+        Run(2.2f);
+
+        Near(new Vector3(0, 0, -1), cover.transform.forward);
+    }
+
+    [Fact]
     public void Cover_finds_dynamic_cover_at_the_nearest_wall_but_not_at_another_AI()
     {
         GameObject wall = Make("Wall", new Vector3(6, 0, 0));

@@ -90,13 +90,12 @@ public class MovementTests : SceneTest
     }
 
     [Fact]
-    public void Wanderer_holds_for_a_seen_enemy_and_without_cancel_options_is_restricted_to_wandering()
+    public void Wanderer_with_default_options_holds_for_a_seen_enemy_and_without_them_is_restricted_to_wandering()
     {
         MovementMotor watchful = Walker(Vector3.zero), restricted = Walker(new Vector3(0, 0, 100));
         PatrolAndWander holds = watchful.gameObject.AddComponent<PatrolAndWander>();
         watchful.GetComponent<Awareness>().targetTags = new[] { "Enemy" };
         Body("Enemy", new Vector3(0, 0, 10));
-        holds.cancelOnMove = false;
         PatrolAndWander roams = restricted.gameObject.AddComponent<PatrolAndWander>();
         roams.cancelOnMove = false;
         roams.cancelOnEnemySpotted = false;

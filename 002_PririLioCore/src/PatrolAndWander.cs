@@ -70,13 +70,10 @@ namespace PririLio.Core {
 						motor.movementRestrictedToWander = true;
 					}
 
-					// cancelOnMove overrides the enemy check: if the motor is idle, willCancel is
-					// reset to false even when an enemy was seen.
+					// cancelOnMove adds to the enemy check: a moving motor cancels too.
 					if (this.cancelOnMove) {
 						if (motor.isMoving) {
 							willCancel = true;
-						} else {
-							willCancel = false;
 						}
 					}
 					

@@ -172,7 +172,7 @@ namespace PririLio.Extensions.CoverSystem {
 				if (dt <= 2f && dt > 0) {
 					movementProcessed = true;
 					if (dt <= 1.3f && awareness.currentTarget == null) {
-						trans.LookAt(-trans.forward);
+						trans.LookAt(trans.position - trans.forward);
 					}
 					// The repeat interval is drawn once per arrival, between 2 and 5 seconds. It
 					// stays fixed until goToCover cancels it.
@@ -298,9 +298,7 @@ namespace PririLio.Extensions.CoverSystem {
 			float nearest = 10000f;
 			GameObject nearest_hideout = null;
 
-			// OnStartOnlyOnce is absent here, so in that mode no marker is ever returned and only
-			// dynamic cover can be found.
-			if (coverBehavior == CoverBehavior.Always || (coverBehavior == CoverBehavior.OnlyWhenTakingDamage && health.isTakingDamage)) {
+			if (coverBehavior == CoverBehavior.OnStartOnlyOnce || coverBehavior == CoverBehavior.Always || (coverBehavior == CoverBehavior.OnlyWhenTakingDamage && health.isTakingDamage)) {
 				if (hidingSpots.Length > 0) {
 					foreach (GameObject hidingSpot in hidingSpots) {
 						dist = Vector3.Distance(trans.position, hidingSpot.transform.position);
