@@ -156,8 +156,9 @@ public class AttackTests : SceneTest
         GameObject stranger = Make("Stranger", Vector3.zero);
         Assert.Null(pool.retrieveObject(stranger));
         pool.returnObject(stranger);
+        pool.returnObject(overflow);
         Run(Step);
-        Assert.True(stranger == null);
+        Assert.True(stranger == null && overflow == null);
     }
 
     [Fact]
@@ -205,11 +206,11 @@ public class AttackTests : SceneTest
         Assert.Equal(95, enemy.health);
     }
 
-    static GameObject Mortal(float chanceOfRevive)
+    static GameObject Mortal(float chanceOfRevive, bool rigidbody = true)
     {
         GameObject ai = Make("Mortal", Vector3.zero, "Player");
         ai.AddComponent<CapsuleCollider>();
-        ai.AddComponent<Rigidbody>();
+        if (rigidbody) ai.AddComponent<Rigidbody>();
         ai.AddComponent<MovementMotor>();
         ai.AddComponent<Awareness>();
         ai.AddComponent<AttackBase>();
@@ -220,11 +221,11 @@ public class AttackTests : SceneTest
     }
 
     [Theory]
-    [InlineData(0)]
-    [InlineData(0.5f)]
-    public void Death_without_revive_runs_once_shuts_the_body_down_drops_the_weapon_and_removes_the_corpse(float chanceOfRevive)
+    [InlineData(0, true)]
+    [InlineData(0.5f, false)]
+    public void Death_without_revive_runs_once_shuts_the_body_down_drops_the_weapon_and_removes_the_corpse(float chanceOfRevive, bool rigidbody)
     {
-        GameObject ai = Mortal(chanceOfRevive);
+        GameObject ai = Mortal(chanceOfRevive, rigidbody);
         DeathEffectsBasic death = ai.GetComponent<DeathEffectsBasic>();
         death.dropWeaponOnDeath = true;
         death.weaponModel = Child(ai.transform, "Rifle", Vector3.forward);
@@ -237,7 +238,7 @@ public class AttackTests : SceneTest
         Assert.False(ai.GetComponent<AttackBase>().isRangedAttack);
         Assert.False(ai.GetComponent<MovementMotor>().enabled || ai.GetComponent<Awareness>().enabled || ai.GetComponent<NavMeshAgent>().enabled);
         Assert.False(ai.GetComponent<CapsuleCollider>().enabled);
-        Assert.Equal(RigidbodyConstraints.FreezePosition, ai.GetComponent<Rigidbody>().constraints);
+        if (rigidbody) Assert.Equal(RigidbodyConstraints.FreezePosition, ai.GetComponent<Rigidbody>().constraints);
         Assert.Null(death.weaponModel.transform.parent);
         Assert.Same(death.deathSound, Assert.Single(AudioSource.playedAtPoint));
 

@@ -19,6 +19,7 @@ public class AwarenessHealthTests : SceneTest
     {
         Awareness awareness = Watcher("Enemy");
         Health near = Body("Enemy", new Vector3(0, 0, 2)), far = Body("Enemy", new Vector3(10, 0, 0));
+        Body("Enemy", new Vector3(-1, 0, 0)).takeDamage(500);
         Run(Step);
         Assert.Same(near.gameObject, awareness.currentTarget);
         Assert.True(awareness.targetFound && awareness.canMeleeAttack && !awareness.canRangedAttack);

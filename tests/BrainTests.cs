@@ -50,6 +50,22 @@ public class BrainTests : SceneTest
     }
 
     [Fact]
+    public void Combat_brain_queues_one_ranged_attack_so_none_starts_after_its_target_has_gone()
+    {
+        GameObject ai = Soldier("Enemy", Vector3.zero);
+        Health enemy = Body("Enemy", new Vector3(0, 0, 10));
+        AttackBase attack = ai.GetComponent<AttackBase>();
+        for (int frame = 0; frame < 50 && !attack.isRangedAttack; frame++) Run(Step);
+
+        enemy.transform.position = new Vector3(0, 0, 100);
+        for (int frame = 0; frame < 15; frame++)
+        {
+            Run(Step);
+            Assert.False(attack.isRangedAttack);
+        }
+    }
+
+    [Fact]
     public void Combat_brain_chasing_an_enemy_follows_it_when_it_moves()
     {
         GameObject ai = Soldier("Enemy", Vector3.zero);

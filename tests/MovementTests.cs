@@ -39,20 +39,42 @@ public class MovementTests : SceneTest
     [Fact]
     public void Motor_with_stamina_drains_it_while_moving_and_halts_when_it_runs_out()
     {
-        MovementMotor motor = Walker(Vector3.zero);
-        motor.useStamina = true;
+        MovementMotor motor = Walker(Vector3.zero), near = Walker(new Vector3(0, 0, 20));
+        motor.useStamina = near.useStamina = true;
         motor.currentHealth = 10;
         Run(Step);
 
         motor.moveTo(new Vector3(100, 0, 0));
+        near.moveTo(new Vector3(0, 0, 21));
         Run(0.5f);
         Assert.InRange(motor.currentHealth, 1, 9);
         Run(2);
         Assert.Equal(0, motor.currentHealth);
+        Assert.InRange(near.currentHealth, 90, 99);
         float halted = motor.transform.position.x;
         Run(1);
         Assert.Equal(halted, motor.transform.position.x);
         Assert.False(motor.isMoving);
+    }
+
+    [Fact]
+    public void Motor_that_may_run_boosts_then_rests_and_a_new_path_starts_one_new_cycle()
+    {
+        MovementMotor motor = Walker(Vector3.zero);
+        motor.useStamina = motor.canRun = true;
+        NavMeshAgent agent = motor.GetComponent<NavMeshAgent>();
+        Run(Step);
+
+        motor.moveTo(new Vector3(0, 0, 200));
+        Run(1);
+        Assert.Equal(8, agent.speed);
+        Run(1);
+        Assert.Equal(2, agent.speed);
+        motor.moveTo(new Vector3(0, 0, -200));
+        Run(1);
+        Assert.Equal(8, agent.speed);
+        Run(4);
+        Assert.Equal(2, agent.speed);
     }
 
     [Fact]

@@ -71,8 +71,8 @@ namespace PririLio.Core {
         }
 
         /// <summary>
-        /// Rebuilds enemyArr from scratch every call and returns true only when at least one object
-        /// was found.
+        /// Rebuilds enemyArr from scratch every call, leaving out dead enemies, and returns true only
+        /// when at least one living object was found.
         /// </summary>
         bool checkIfTargetsSet() {
             GameObject[] enemyCollection = null;
@@ -94,6 +94,7 @@ namespace PririLio.Core {
                 return false;
             }
 
+            enemyArr = enemyArr.Where(_enemyObj => _enemyObj.GetComponent<Health>() == null || _enemyObj.GetComponent<Health>().alive).ToArray();
             if(enemyArr != null &&  enemyArr.Length > 0)
                 return true;
 

@@ -64,12 +64,14 @@ namespace PririLio.Core
         }
 
         /// <summary>
-        /// Runs every 0.1 seconds. On death every invoke stops and firing ends for good.
+        /// Runs every 0.1 seconds. On death every invoke stops, firing ends for good and the head stops
+        /// turning.
         /// </summary>
         void executeLogic() {
             if(health.alive == false) {
                 CancelInvoke();
                 attack.stopRangedAttack();
+                target = null;
                 return;
             }
 
@@ -78,6 +80,7 @@ namespace PririLio.Core
                 target = awareness.currentTarget.transform;
                 // Random delay of 0 to 0.2 seconds so several turrets do not fire in lockstep.
                 lookDelay = Random.Range(0,0.2f);
+                isShooting = true;
                 Invoke("delayLookAndAttack", lookDelay);
             }
 

@@ -127,12 +127,14 @@ namespace PririLio.Core {
                     Invoke("delayLookAndMelee", lookDelay);
                 }
 
-                // Ranged is skipped while melee is possible, giving melee priority.
+                // Ranged is skipped while melee is possible, giving melee priority. isShooting is set
+                // at once, so the delayed attack is queued only once.
                 if(attack.rangedAttackEnabled && awareness.canRangedAttack && !awareness.canMeleeAttack && !isShooting) {
                     attack.stopMeleeAttack();
                     isMelee = false;
                     isChasing = false;
                     lookDelay = Random.Range(0,0.2f);
+                    isShooting = true;
                     Invoke("delayLookAndAttack", lookDelay);
                 }
 

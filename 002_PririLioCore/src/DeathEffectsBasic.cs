@@ -156,8 +156,7 @@ public class DeathEffectsBasic : SilverBase
 			}
 		}
 
-		if(disableRigidbody == true){
-			// This needs a Rigidbody; the code does not check for one.
+		if(disableRigidbody == true && GetComponent<Rigidbody>() != null){
 			GetComponent<Rigidbody>().constraints = RigidbodyConstraints.FreezePosition;
 		}
 

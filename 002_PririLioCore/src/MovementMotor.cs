@@ -133,12 +133,15 @@ namespace PririLio.Core {
 						// This is the new marker that agent is ontrack
 						this.isMoving = true;
 						if (this.useStamina) {
-							// Each successful path start adds another repeating deplete, and only
-							// running out of stamina cancels it.
+							// One repeating deplete runs while moving: a path start replaces it, and
+							// standing still or running out of stamina cancels it.
+							CancelInvoke("deplete");
 							InvokeRepeating("deplete", 0.1f, 0.1f);
 						}
-						// isBoosting keeps a second boost cycle from starting while one is active.
+						// isBoosting keeps a second boost cycle from starting while one is active; a
+						// boost still pending from the rest phase is cancelled before a new cycle.
 						if (this.useStamina && this.canRun && !this.isBoosting) {
+							this.stopTimers();
 							this.heartBeat();
 						}
 					}
@@ -159,6 +162,7 @@ namespace PririLio.Core {
 			// is cleared here rather than waiting for arrival.
 			if (this.currentVel <= 0f && this.isMoving) {
 				this.isMoving = false;
+				CancelInvoke("deplete");
 			}
 			if (this.useAnimation) {
 				if (this.currentVel == 0f) {

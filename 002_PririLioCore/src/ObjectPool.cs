@@ -104,8 +104,8 @@ namespace PririLio.Core {
 					return go;
 				}
 			}
-			// Overflow objects are not tracked in the pool; returning one finds no slot and leaves
-			// it active.
+			// Overflow objects are not tracked in the pool; returning one finds no slot and destroys
+			// it.
 			if (this.autoInstantiateIfFull) {
 				go = Instantiate(o, Vector3.zero, Quaternion.identity) as GameObject;
 			} else {
@@ -140,7 +140,7 @@ namespace PririLio.Core {
 			
 			for (int i = this.objectPoolStartIndex[poolIndex]; i <= this.objectPoolEndIndex[poolIndex]; i++) {
 					// Only the exact pooled instance is returned to its slot; a same-named object
-					// from outside the block is ignored.
+					// from outside the block, as an overflow one, is destroyed below.
 					if (o == this.instObjectPool[i]) {
 						o.SetActive(false);
 						o.transform.parent = this.t;
@@ -148,6 +148,7 @@ namespace PririLio.Core {
 						return;
 					}
 			}
+			Destroy(o);
 		}
 	}
 }
