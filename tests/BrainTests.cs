@@ -270,19 +270,16 @@ public class BrainTests : SceneTest
     }
 
     [Fact]
-    public void Cover_in_damage_mode_waits_for_damage_that_is_still_coming_when_the_search_runs()
+    public void Cover_in_damage_mode_takes_cover_once_hit_and_not_before()
     {
         Marker(new Vector3(6, 0, 0));
         sAI_CoverBehavior cover = Hider(sAI_CoverBehavior.CoverLocations.StaticOnly, sAI_CoverBehavior.CoverBehavior.OnlyWhenTakingDamage);
-        MovementMotor motor = cover.GetComponent<MovementMotor>();
-        Run(1);
-        cover.GetComponent<Health>().takeDamage(5);
-        Run(6.3f);
-        Assert.Equal(Vector3.zero, motor.targetDestination);
+        Run(3);
+        Assert.Equal(Vector3.zero, cover.GetComponent<MovementMotor>().targetDestination);
 
         cover.GetComponent<Health>().takeDamage(5);
-        Run(0.5f);
-        Assert.Equal(new Vector3(6, 0, 0), motor.targetDestination);
+        Run(5);
+        Near(new Vector3(6, 0, 0), cover.transform.position);
     }
 
     [Fact]

@@ -147,9 +147,8 @@ namespace PririLio.Extensions.CoverSystem {
 		}
 
 		/// <summary>
-		/// Each damage tick cancels any pending search and schedules a new one 5 seconds later.
-		/// Damage that keeps coming keeps pushing the search back, so it runs 5 seconds after the
-		/// last tick seen.
+		/// Each damage tick cancels any pending search and schedules a new one half a second later,
+		/// before the next poll, while Health still holds the damage flag (2 seconds after a hit).
 		/// </summary>
 		void evaluatePendingCover () {
 			if (health.isTakingDamage) {
@@ -157,9 +156,9 @@ namespace PririLio.Extensions.CoverSystem {
 				CancelInvoke("evaluateDynamicCover");
 				CancelInvoke("evaluateStaticCover");
 				
-				if (coverLocation == CoverLocations.DynamicAndStatic) Invoke("evaluateBothCovers", 5f);
-				if (coverLocation == CoverLocations.DynamicOnly) Invoke("evaluateDynamicCover", 5f);
-				if (coverLocation == CoverLocations.StaticOnly) Invoke("evaluateStaticCover", 5f);
+				if (coverLocation == CoverLocations.DynamicAndStatic) Invoke("evaluateBothCovers", 0.5f);
+				if (coverLocation == CoverLocations.DynamicOnly) Invoke("evaluateDynamicCover", 0.5f);
+				if (coverLocation == CoverLocations.StaticOnly) Invoke("evaluateStaticCover", 0.5f);
 			}
 		}
 
