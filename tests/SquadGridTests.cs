@@ -75,18 +75,21 @@ public class SquadGridTests : SceneTest
     public void Custom_cells_add_to_and_take_from_the_tally_and_set_and_clear_their_team_flag()
     {
         EventController controller = Controller(EventController.State.Custom);
-        SelectedItem red = Cell("RedGrid"), blue = Cell("BlueGrid");
+        SelectedItem red = Cell("RedGrid"), otherRed = Cell("RedGrid"), blue = Cell("BlueGrid");
         Run(Step);
 
         Enter(red);
+        Enter(otherRed);
         Enter(blue);
-        Assert.Equal((80, 2), (controller.CustomCoins, controller.CustomSoldiers));
+        Assert.Equal((120, 3), (controller.CustomCoins, controller.CustomSoldiers));
         Assert.True(controller.Team1Signal && controller.Team2Signal);
         Assert.Same(controller.SelectableSprite2, red.GetComponent<Image>().sprite);
         Assert.Same(controller.SelectableSprite, blue.GetComponent<Image>().sprite);
 
         Enter(red);
-        Assert.Equal((40, 1), (controller.CustomCoins, controller.CustomSoldiers));
+        Assert.Equal((80, 2), (controller.CustomCoins, controller.CustomSoldiers));
+        Assert.True(controller.Team1Signal);
+        Enter(otherRed);
         Assert.False(controller.Team1Signal);
         Assert.True(controller.Team2Signal);
     }

@@ -70,8 +70,8 @@ public class SelectedItem : MonoBehaviour
                         EventController.Instance.UpdateCoinsAndSoldiersCustom(SelectedSoldierCurrentPrice);
                         // Red cells take SelectableSprite2 while blue cells take SelectableSprite.
                         gameObject.GetComponent<Image>().sprite = EventController.Instance.SelectableSprite2;
-                        // Signals are single flags, so removing any one red cell clears
-                        // Team1Signal even if other red cells stay filled.
+                        // Signals are single flags: removing a red cell clears Team1Signal only
+                        // when no other red cell stays filled.
                         EventController.Instance.Team1Signal = true;
                     }
                     else if (gameObject.CompareTag("BlueGrid"))
@@ -89,12 +89,12 @@ public class SelectedItem : MonoBehaviour
                     if (gameObject.CompareTag("RedGrid"))
                     {
                         EventController.Instance.DeductCoinsAndSoldiersCustom(SelectedSoldierCurrentPrice);
-                        EventController.Instance.Team1Signal = false;
+                        EventController.Instance.Team1Signal = System.Array.Exists(GameObject.FindGameObjectsWithTag("RedGrid"), Cell => Cell.GetComponent<SelectedItem>().Selected);
                     }
                     else if (gameObject.CompareTag("BlueGrid"))
                     {
                         EventController.Instance.DeductCoinsAndSoldiersCustom(SelectedSoldierCurrentPrice);
-                        EventController.Instance.Team2Signal = false;
+                        EventController.Instance.Team2Signal = System.Array.Exists(GameObject.FindGameObjectsWithTag("BlueGrid"), Cell => Cell.GetComponent<SelectedItem>().Selected);
                     }
                 }
             }
