@@ -2,7 +2,7 @@ using UnityEngine;
 
 namespace PririLio.Core {
 	[AddComponentMenu("PRIRILIO System/AI Core Modules/AI Signal Receiver")]
-    public class AISignalReceiver : SilverBase {
+    public class AISignalReceiver : MonoBehaviour {
         private Vector3 destinationPos;
         private GameObject currentTarget;
 

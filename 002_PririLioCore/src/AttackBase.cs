@@ -2,7 +2,7 @@ using UnityEngine;
 
 namespace PririLio.Core {
     [AddComponentMenu("PRIRILIO System/AI Core Modules/AI Attack BASE")]
-    public class AttackBase : SilverBase {
+    public class AttackBase : MonoBehaviour {
         [Header("-- MAIN ATTACK MODULE --")]
         public string info = "Requires sub modules [Ranged] or [Melee] to operate.";
 

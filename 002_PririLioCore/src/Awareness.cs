@@ -3,7 +3,7 @@ using System.Linq;
 
 namespace PririLio.Core {
     [AddComponentMenu("PRIRILIO System/AI Core Modules/AI Awareness")]
-    public class Awareness : SilverBase {
+    public class Awareness : MonoBehaviour {
         [Header("Set unlimited hostile tags:")]
         public string[] targetTags;
         [HideInInspector] public GameObject[] enemyArr;

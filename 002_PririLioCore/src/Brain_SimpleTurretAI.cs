@@ -7,7 +7,7 @@ namespace PririLio.Core
     [RequireComponent (typeof (AISignalReceiver))]
     [RequireComponent (typeof (AttackBase))]
     [RequireComponent (typeof (Awareness))]
-    public class Brain_SimpleTurretAI : SilverBase
+    public class Brain_SimpleTurretAI : MonoBehaviour
     {
         [Header("-- ONLY ADD 1 BRAIN TO EACH AI --")]
         [Header("-- BRAIN SETTINGS --")]

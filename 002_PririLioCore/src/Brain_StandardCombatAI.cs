@@ -15,7 +15,7 @@ namespace PririLio.Core {
     [RequireComponent (typeof (Identity))]
     [RequireComponent (typeof (MeleeAttackBasic))]
     [RequireComponent (typeof (BrainBase))]
-    public class Brain_StandardCombatAI : SilverBase
+    public class Brain_StandardCombatAI : MonoBehaviour
     {
         private Transform thisAI;
         private BrainBase brain;

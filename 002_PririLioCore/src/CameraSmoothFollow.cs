@@ -2,7 +2,7 @@ using UnityEngine;
 
 namespace PririLio.Core {
 [AddComponentMenu("PRIRILIO System/AI Core Modules/Smooth Follow")]
-public class CameraSmoothFollow : SilverBase
+public class CameraSmoothFollow : MonoBehaviour
 {
 	public Transform target;
 

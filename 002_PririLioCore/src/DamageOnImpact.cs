@@ -2,7 +2,7 @@ using UnityEngine;
 
 namespace PririLio.Core {
 [AddComponentMenu("PRIRILIO System/Weapon Behaviors/DamageImpactBasic")]
-public class DamageOnImpact : SilverBase
+public class DamageOnImpact : MonoBehaviour
 {
 	[Range(0, 50)]
 	public float damage = 15.0f;

@@ -3,7 +3,7 @@ using UnityEngine;
 namespace PririLio.Core {
 [RequireComponent(typeof(Health))]
 [AddComponentMenu("PRIRILIO System/General Behaviors/Death Effects Basic")]
-public class DeathEffectsBasic : SilverBase
+public class DeathEffectsBasic : MonoBehaviour
 {
 	[Header("EFFECTS AND AUDIO")]
 	public GameObject deathFXPrefab;

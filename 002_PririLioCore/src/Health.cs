@@ -2,7 +2,7 @@ using UnityEngine;
 
 namespace PririLio.Core {
 [AddComponentMenu("PRIRILIO System/AI Core Modules/Health")]
-public class Health : SilverBase {
+public class Health : MonoBehaviour {
 	[Range(1, 9999)]
 	public float health = 100;
 	private float rHealth;

@@ -2,7 +2,7 @@ using UnityEngine;
 
 namespace PririLio.Core {
 [AddComponentMenu("PRIRILIO System/Weapon Behaviors/Instant Kill Hit-Area")]
-public class InstantKillHitArea : SilverBase {
+public class InstantKillHitArea : MonoBehaviour {
 
 }
 }

@@ -4,7 +4,7 @@ namespace PririLio.Core {
 [RequireComponent(typeof(AudioSource))]
 [AddComponentMenu("PRIRILIO System/AI Core Modules/Melee Attack Basic")]
 [RequireComponent(typeof(AttackBase))]
-public class MeleeAttackBasic : SilverBase {
+public class MeleeAttackBasic : MonoBehaviour {
 	private AttackBase atk;
 
 	private Animator avatar;

@@ -3,7 +3,7 @@ using UnityEngine;
 namespace PririLio.Core {
 	[AddComponentMenu("PRIRILIO System/AI Core Modules/Movement Motor")]
 	[RequireComponent(typeof(UnityEngine.NavMeshAgent))]
-	public class MovementMotor : SilverBase {		
+	public class MovementMotor : MonoBehaviour {		
 		private AttackBase attackBase;
 
 		private Animator avatar;

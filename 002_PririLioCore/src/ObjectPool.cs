@@ -2,7 +2,7 @@ using UnityEngine;
 
 namespace PririLio.Core {
 	[AddComponentMenu("PRIRILIO System/Object Pool/ObjectPool")]
-	public class ObjectPool : SilverBase {
+	public class ObjectPool : MonoBehaviour {
 		public GameObject[] objectsToPool;
 		private GameObject[] instObjectPool; 
 		private int numberOfObjectsToPool, poolSize;

@@ -4,7 +4,7 @@ namespace PririLio.Core {
 	[RequireComponent(typeof(MovementMotor))]
 	[RequireComponent(typeof(Awareness))]
 	[AddComponentMenu("PRIRILIO System/AI Core Behaviors/Basic Wander Behavior")]
-	public class PatrolAndWander : SilverBase {		
+	public class PatrolAndWander : MonoBehaviour {		
 		[RangeAttribute(3f, 50f)]
 		public float wanderDistance = 10f;
 		[RangeAttribute(3f, 60f)]

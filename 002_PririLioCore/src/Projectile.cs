@@ -2,7 +2,7 @@ using UnityEngine;
 
 namespace PririLio.Core {
 	[AddComponentMenu("PRIRILIO System/Weapon Behaviors/Projectile")]
-	public class Projectile : SilverBase {
+	public class Projectile : MonoBehaviour {
 		/// <summary>
 		/// Range limits the inspector value to between 100 and 3000.
 		/// </summary>

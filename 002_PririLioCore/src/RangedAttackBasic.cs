@@ -3,7 +3,7 @@ using UnityEngine;
 namespace PririLio.Core {
 [AddComponentMenu("PRIRILIO System/AI Core Modules/Ranged Attack Basic")]
 [RequireComponent(typeof(AttackBase))]
-public class RangedAttackBasic : SilverBase {
+public class RangedAttackBasic : MonoBehaviour {
 	private AttackBase atk;
 
 	[Header("PROJECTILE")]
