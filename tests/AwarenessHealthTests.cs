@@ -62,8 +62,8 @@ public class AwarenessHealthTests : SceneTest
     public void Awareness_picks_its_target_by_each_rule(string rule, string expected)
     {
         Awareness awareness = Watcher("Enemy");
-        awareness.sBT = rule;
-        awareness.actQQ = "Medic";
+        awareness.targetingMode = rule;
+        awareness.activeCharacterClass = "Medic";
         (string name, float distance, float weight, float health, float armor, string charClass)[] enemies =
         {
             ("A", 5, 0.5f, 60, 2, "Assault"), ("B", 10, 0.9f, 30, 0, "Medic"), ("C", 15, 0.1f, 90, 6, "Sniper"),
@@ -85,7 +85,7 @@ public class AwarenessHealthTests : SceneTest
     public void Awareness_falls_back_to_nearest_without_weights_and_ignores_what_is_out_of_sight()
     {
         Awareness awareness = Watcher("Enemy", "Monster");
-        awareness.sBT = "HighestPriorityWeight";
+        awareness.targetingMode = "HighestPriorityWeight";
         Body("Monster", new Vector3(0, 0, 20));
         Body("Enemy", new Vector3(0, 0, 25));
         Body("Enemy", new Vector3(0, 0, 45));

@@ -37,8 +37,8 @@ namespace PririLio.Core {
 
         [HideInInspector] public bool aSdqw;
 
-        [HideInInspector] public string sBT = "";
-        [HideInInspector] public string actQQ = "";
+        [HideInInspector] public string targetingMode = "";
+        [HideInInspector] public string activeCharacterClass = "";
 
         private NavMeshAgent agent;
         private Transform thisAI;
@@ -112,9 +112,7 @@ namespace PririLio.Core {
             {
                 if (_enemyObj != null) 
                 {
-                    float tmp;
-                    tmp = Vector3.Distance(thisAI.position, _enemyObj.transform.position);
-                    distance = tmp;
+                    distance = Vector3.Distance(thisAI.position, _enemyObj.transform.position);
                     // Enemies beyond sightRange are ignored; with none in range the result is
                     // null.
                     if (distance <= sightRange) 
@@ -307,8 +305,8 @@ namespace PririLio.Core {
         }
 
         /// <summary>
-        /// Picks the last enemy in range whose class equals actQQ, not the closest one; falls back
-        /// to nearest when none match.
+        /// Picks the last enemy in range whose class equals activeCharacterClass, not the closest one;
+        /// falls back to nearest when none match.
         /// </summary>
         GameObject findTargetWithActiveCharacterClassName() {
             GameObject nearestTarget = null;
@@ -320,7 +318,7 @@ namespace PririLio.Core {
                     if (Vector3.Distance(thisAI.position, _enemyObj.transform.position) <= sightRange) {
                         if(_enemyObj.GetComponent<Identity>() != null) {
                             CharClass = _enemyObj.GetComponent<Identity>().charClass;
-                            if(CharClass == actQQ) {
+                            if(CharClass == activeCharacterClass) {
                                 nearestTarget = _enemyObj;
                                 nearestFound = true;
                             } 
@@ -394,7 +392,7 @@ namespace PririLio.Core {
         void scanForTargets() {
             if(checkIfTargetsSet()) {
                 // Unknown or empty mode strings use nearest distance.
-                switch(sBT) {
+                switch(targetingMode) {
                     case "NearestDistance": nearestTarget = findNearestTarget(); 
                         break;
                     case "HighestPriorityWeight": nearestTarget = findHighestPriorityWeightTarget();
