@@ -21,7 +21,7 @@ public class DamageOnImpact : MonoBehaviour
 	void Start() {
 		myT = transform;
 		if(autoDestroy == true){
-			Invoke("justInvokedFunc", secondsToSelfDestruct);
+			Invoke("selfDestruct", secondsToSelfDestruct);
 		}
 		gameObject.tag = "Projectile";
 	}
@@ -51,7 +51,7 @@ public class DamageOnImpact : MonoBehaviour
 			}
 
 			if(destroyOnImpact){
-				justInvokedFunc();
+				selfDestruct();
 			}
 		}
 	}
@@ -70,7 +70,7 @@ public class DamageOnImpact : MonoBehaviour
 				}
 				
 				if(destroyOnImpact){
-					justInvokedFunc();
+					selfDestruct();
 				}
 			}
 		}
@@ -80,7 +80,7 @@ public class DamageOnImpact : MonoBehaviour
 	/// Deactivating first stops further trigger callbacks this frame. With no "Object Pool" object
 	/// carrying ObjectPool, the projectile is destroyed.
 	/// </summary>
-	void justInvokedFunc(){
+	void selfDestruct(){
 		gameObject.SetActive(false);
 		if(pooler == null){
 			pooler = GameObject.Find("Object Pool");

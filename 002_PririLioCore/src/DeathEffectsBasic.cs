@@ -10,7 +10,7 @@ public class DeathEffectsBasic : MonoBehaviour
 	public AudioClip deathSound;
 	public bool leaveCorpse;
 	private Animator anim;
-	private GameObject tF;
+	private GameObject cachedGameObject;
 	NavMeshAgent agent;
 	public bool useRagdoll;
 	[Header("DROP WEAPON?")]
@@ -44,7 +44,7 @@ public class DeathEffectsBasic : MonoBehaviour
 			useAnimation = false;
 		}
 
-		tF = gameObject;
+		cachedGameObject = gameObject;
 
 		if(GetComponent<Health>() != null){
 			hps = GetComponent<Health>();
@@ -73,7 +73,7 @@ public class DeathEffectsBasic : MonoBehaviour
 			}
 			// A chance below 1 always dies, which covers the 0 an instant-kill hit sets.
 			if(chanceOfRevive < 1){
-				emilyInHell();
+				die();
 			} else if(chanceOfRevive > 0){
 				//allow to revive
 				float diceRoll = Random.Range(0, 100);
@@ -90,13 +90,13 @@ public class DeathEffectsBasic : MonoBehaviour
 					hps.revive();
 					Invoke("resetTag", 2.0f);
 				} else {
-					emilyInHell();
+					die();
 				}
 			}
 		}
 	}
 
-	void emilyInHell(){
+	void die(){
 		// CancelInvoke stops both polls, so death runs once and no revive can follow.
 		CancelInvoke();
 		gameObject.tag = "BulletIgnore";
@@ -133,7 +133,7 @@ public class DeathEffectsBasic : MonoBehaviour
 
 		//death effects
 		if(deathFXPrefab != null){
-			Instantiate(deathFXPrefab, tF.transform.position, tF.transform.rotation);
+			Instantiate(deathFXPrefab, cachedGameObject.transform.position, cachedGameObject.transform.rotation);
 		}
 
 		//death sound

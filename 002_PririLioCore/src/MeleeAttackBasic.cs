@@ -14,7 +14,7 @@ public class MeleeAttackBasic : MonoBehaviour {
 	public Transform onHitEffectPosition;
 	public AudioClip attackSoundClip;
 	
-	private GameObject enemies;
+	private GameObject target;
 	
 	[HideInInspector]
 	public bool isAttacking;
@@ -52,8 +52,8 @@ public class MeleeAttackBasic : MonoBehaviour {
 	void  Update ( ){
 		//detect if enemy is near
 		if(atk.isMeleeAttack == true && isAttacking == false){
-			enemies = atk.meleeTarget;
-			if(enemies != null){
+			target = atk.meleeTarget;
+			if(target != null){
 				attackCheck();
 			}
 		} else {
@@ -65,7 +65,7 @@ public class MeleeAttackBasic : MonoBehaviour {
 	
     void  attackCheck (){
 		if(isAttacking == false){
-			enemies = atk.meleeTarget;
+			target = atk.meleeTarget;
 			// Random jitter of plus or minus 0.4 s, so 1.2 gives 0.8 to 1.6; non-positive results
 			// fall back to the base interval.
 			float chooserTime = timeBetweenAttacks+Random.Range(-0.4f, 0.4f);
@@ -78,7 +78,7 @@ public class MeleeAttackBasic : MonoBehaviour {
     }
 
 	void performAttackFinal(){
-		if(enemies != null && Vector3.Distance(myT.position, enemies.transform.position) <= damageDistance){
+		if(target != null && Vector3.Distance(myT.position, target.transform.position) <= damageDistance){
 			if(useAnimation && animMeleeTrigger != ""){
 				avatar.SetTrigger(animMeleeTrigger);
 			}
@@ -104,13 +104,13 @@ public class MeleeAttackBasic : MonoBehaviour {
 			GetComponent<AudioSource>().clip = attackSoundClip;
 			GetComponent<AudioSource>().Play();
 		}
-		onHitMelee2();
+		damageTarget();
 	}
 
-	void onHitMelee2(){
-		if(enemies != null){
-			if(enemies.GetComponent<Health>() != null){
-				enemies.GetComponent<Health>().takeDamage(damage);
+	void damageTarget(){
+		if(target != null){
+			if(target.GetComponent<Health>() != null){
+				target.GetComponent<Health>().takeDamage(damage);
 			}
 		}
 	}
