@@ -41,16 +41,16 @@ public class MovementTests : SceneTest
     {
         MovementMotor motor = Walker(Vector3.zero), near = Walker(new Vector3(0, 0, 20));
         motor.useStamina = near.useStamina = true;
-        motor.currentHealth = 10;
+        motor.currentStamina = 10;
         Run(Step);
 
         motor.moveTo(new Vector3(100, 0, 0));
         near.moveTo(new Vector3(0, 0, 21));
         Run(0.5f);
-        Assert.InRange(motor.currentHealth, 1, 9);
+        Assert.InRange(motor.currentStamina, 1, 9);
         Run(2);
-        Assert.Equal(0, motor.currentHealth);
-        Assert.InRange(near.currentHealth, 90, 99);
+        Assert.Equal(0, motor.currentStamina);
+        Assert.InRange(near.currentStamina, 90, 99);
         float halted = motor.transform.position.x;
         Run(1);
         Assert.Equal(halted, motor.transform.position.x);

@@ -24,8 +24,8 @@ namespace PririLio.Core {
 		public string[] animBoolIdleArr;
 		[HideInInspector] private float currentNavMeshAgentMaxSpeed = 1.3f;
 		[HideInInspector] private float currentVelToAnimTrigger = 0.05f;
-		[HideInInspector] public int currentHealth = 100;
-		[HideInInspector] public int startingHealth = 100;
+		[HideInInspector] public int currentStamina = 100;
+		[HideInInspector] public int startingStamina = 100;
 		[HideInInspector] public int staminaRegenAmount = 1;
 		[HideInInspector] public int staminaRegenInterval = 10;
 		[HideInInspector] public float runSpeed = 8f;
@@ -114,14 +114,14 @@ namespace PririLio.Core {
 
 		public void triggerRegenMovementTimer() {
 			// Recovery runs every 5 seconds, adding staminaRegenInterval each tick, so stamina can
-			// rise above startingHealth by up to one tick.
+			// rise above startingStamina by up to one tick.
 			InvokeRepeating("recover", 5f, 5f);
 		}
 
 		private void invokeSetDestination() {
 			// Without stamina the agent always moves; with stamina it moves only while
-			// currentHealth is above zero, and at zero it is stopped and draining stops.
-			if (!this.useStamina || (this.useStamina && this.currentHealth > 0)) {
+			// currentStamina is above zero, and at zero it is stopped and draining stops.
+			if (!this.useStamina || (this.useStamina && this.currentStamina > 0)) {
 				if (this.isMovementReady && !this.isMoving && agent.isOnNavMesh) {
 					if (this.setIdleOnStart) {
 						this.switchToTransition(this.animBoolWalk);
@@ -147,7 +147,7 @@ namespace PririLio.Core {
 					}
 				}
 			}
-			else if (this.useStamina && this.currentHealth <= 0) {
+			else if (this.useStamina && this.currentStamina <= 0) {
 				agent.Stop();
 				this.isMoving = false;
 				CancelInvoke("deplete");
@@ -190,7 +190,7 @@ namespace PririLio.Core {
 					this.animTransition = true;
 					this.isRunning = true;
 					this.isWalking = false;
-					this.musicJukebox();
+					this.cancelIdleScan();
 				}
 				if (this.currentVel > 0f && !this.isWalking && this.currentVel < this.currentNavMeshAgentMaxSpeed) {
 					this.animTransition = false;
@@ -203,7 +203,7 @@ namespace PririLio.Core {
 					this.animTransition = true;
 					this.isWalking = true;
 					this.isRunning = false;
-					this.musicJukebox();
+					this.cancelIdleScan();
 				}
 			}
 		}
@@ -232,7 +232,7 @@ namespace PririLio.Core {
 				agent.speed = this.maxSpeed;
 				// setIdleOnStart is true only while an idle pose is showing, so the walk bool is
 				// set only when leaving idle.
-				if (this.currentHealth > 0 && this.setIdleOnStart) {
+				if (this.currentStamina > 0 && this.setIdleOnStart) {
 					this.switchToTransition(this.animBoolWalk);
 				}
 				this.targetDestination = destination;
@@ -278,16 +278,16 @@ namespace PririLio.Core {
 		}
 
 		private void deplete() {
-			if (this.currentHealth > 0) {
+			if (this.currentStamina > 0) {
 				// Each 0.1 second tick subtracts staminaRegenAmount; with the default of 1, 100
 				// stamina lasts about 10 seconds of movement.
-				this.currentHealth -= this.staminaRegenAmount;
+				this.currentStamina -= this.staminaRegenAmount;
 			}
 		}
 
 		private void recover() {
-			if (this.currentHealth < this.startingHealth) {
-				this.currentHealth += this.staminaRegenInterval;
+			if (this.currentStamina < this.startingStamina) {
+				this.currentStamina += this.staminaRegenInterval;
 			}
 		}
 
@@ -436,7 +436,7 @@ namespace PririLio.Core {
 			}
 		}
 		
-		private void musicJukebox() {
+		private void cancelIdleScan() {
 			if (this.scanAreaOnIdle) {
 				CancelInvoke("performIdleScan");
 			}
