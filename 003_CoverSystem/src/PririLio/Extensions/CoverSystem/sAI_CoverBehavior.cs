@@ -164,13 +164,13 @@ namespace PririLio.Extensions.CoverSystem {
 
 		void Update () {
 			// A distance of 0 or less is treated as "no path yet" and never counts as arrival.
-			float dt = movement.getRemainingDistance();
+			float remainingDistance = movement.getRemainingDistance();
 			if (!movementProcessed) {
 				// Arrival is accepted within 2 units. movementProcessed is set first so the stance
 				// cycle below is started only once per move.
-				if (dt <= 2f && dt > 0) {
+				if (remainingDistance <= 2f && remainingDistance > 0) {
 					movementProcessed = true;
-					if (dt <= 1.3f && awareness.currentTarget == null) {
+					if (remainingDistance <= 1.3f && awareness.currentTarget == null) {
 						trans.LookAt(trans.position - trans.forward);
 					}
 					// The repeat interval is drawn once per arrival, between 2 and 5 seconds. It
@@ -200,20 +200,18 @@ namespace PririLio.Extensions.CoverSystem {
 			Vector3 dynamic_cover_pos = Vector3.zero;
 
 			static_cover_pos = getStaticCover();
-			// Here dyn_dist holds the distance to the static spot, and stat_dist holds the
-			// distance to the dynamic spot.
-			dyn_dist = Vector3.Distance(trans.position, static_cover_pos);
-			if (static_cover_pos==Vector3.zero) dyn_dist = 10000f;
+			stat_dist = Vector3.Distance(trans.position, static_cover_pos);
+			if (static_cover_pos==Vector3.zero) stat_dist = 10000f;
 
 			dynamic_cover_pos = findDynamicCover();
-			stat_dist = Vector3.Distance(trans.position, dynamic_cover_pos);
-			if (dynamic_cover_pos==Vector3.zero) stat_dist = 10000f;
+			dyn_dist = Vector3.Distance(trans.position, dynamic_cover_pos);
+			if (dynamic_cover_pos==Vector3.zero) dyn_dist = 10000f;
 
 			// Ties go to the static marker. If neither is found, the search retries every 1.2
 			// seconds, except in OnStartOnlyOnce mode.
-			if (dyn_dist < 10000f && dyn_dist <= stat_dist) {
+			if (stat_dist < 10000f && stat_dist <= dyn_dist) {
 				goToCover(static_cover_pos);
-			}else if (stat_dist < dyn_dist) {
+			}else if (dyn_dist < stat_dist) {
 				goToCover(dynamic_cover_pos);
 			}else if (coverBehavior != CoverBehavior.OnStartOnlyOnce) Invoke("evaluateBothCovers", 1.2f);
 		}
@@ -222,9 +220,7 @@ namespace PririLio.Extensions.CoverSystem {
 		/// Retries every 1.2 seconds until a marker is found, except in OnStartOnlyOnce mode.
 		/// </summary>
 		void evaluateStaticCover () {
-			Vector3 static_cover_pos = Vector3.zero;
-			static_cover_pos = getStaticCover();
-			float dyn_dist = Vector3.Distance(trans.position, static_cover_pos);
+			Vector3 static_cover_pos = getStaticCover();
 			if (static_cover_pos != Vector3.zero) goToCover(static_cover_pos);
 			else if (coverBehavior != CoverBehavior.OnStartOnlyOnce) Invoke("evaluateStaticCover", 1.2f);
 		}
@@ -233,9 +229,7 @@ namespace PririLio.Extensions.CoverSystem {
 		/// Retries every 1.2 seconds until a ray hit is found, except in OnStartOnlyOnce mode.
 		/// </summary>
 		void evaluateDynamicCover () {
-			Vector3 dynamic_cover_pos = Vector3.zero;
-			dynamic_cover_pos = findDynamicCover();
-			float stat_dist = Vector3.Distance(trans.position, dynamic_cover_pos);
+			Vector3 dynamic_cover_pos = findDynamicCover();
 			if (dynamic_cover_pos != Vector3.zero) goToCover(dynamic_cover_pos);
 			else if (coverBehavior != CoverBehavior.OnStartOnlyOnce) Invoke("evaluateDynamicCover", 1.2f);
 		}
