@@ -4,7 +4,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>The 001_part scripts: the squad grid's cells with their EventController, and the water.</summary>
+/// <summary>The game scripts: the squad grid's cells with their EventController, and the water.</summary>
 public class SquadGridTests : SceneTest
 {
     static EventController Controller(EventController.State mode, int coins = 100, int places = 2)
